@@ -1011,7 +1011,7 @@ public class XM_AI : MonoBehaviour
 
 		isDie = true;
 		StopCoroutine ("FindPlayer");
-		StopCoroutine ("CheckAIState");
+		StopCoroutine ("CheckAIAction");
 		XM_GameUI.Instance.OnEnemyDie ();
 		XM_Utility.Activate (EnemyMiniMap, false);
 		float angle = Vector3.Angle (myTransform.forward, myPlayer.transform.position - myTransform.position);

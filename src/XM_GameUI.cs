@@ -446,7 +446,11 @@ public class XM_GameUI : MonoBehaviour
     }
     public void OnClickHomeUIM4A1SilencerBtn()
     {
-
+        XM_SoundManager.Instance.Play2DSound(buttonSound, XM_SoundManager.SoundVolume);//播放音效
+        if (XM_Data.currentGunIsM4A1)//拿着M4A1时装卸消音器
+        {
+            XM_Data.hasSliencer_b = !XM_Data.hasSliencer_b;
+        }
     }
     //开枪
     public void OnClickHomeUIFireBtn()

@@ -20,6 +20,26 @@ public class XM_HelpNode : MonoBehaviour
 
 	Ray ray;
 
+	//掩护点是否已被AI占用
+	bool isOccupied = false;
+
+	public bool IsOccupied ()
+	{
+		return isOccupied;
+	}
+
+	public void SetOccupied (bool occupied)
+	{
+		isOccupied = occupied;
+	}
+
+	///地面上的点, 在节点下方nodeHight处
+	public Vector3 GetPostion ()
+	{
+		SetPosition ();
+		return downPosition;
+	}
+
 	void SetPosition ()
 	{
 		upPosition = transform.position;

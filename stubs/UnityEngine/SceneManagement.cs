@@ -1,0 +1,16 @@
+// Stand-in for Unity's SceneManager (UnityEngine.SceneManagement): a scene load happens at the end of the frame (Engine.Step).
+namespace UnityEngine.SceneManagement;
+
+public static class SceneManager
+{
+    // Loaded at the end of the frame; a later call in the same frame wins.
+    public static void LoadScene(string sceneName)
+    {
+        if (string.IsNullOrEmpty(sceneName))
+        {
+            Debug.LogError("Cannot load scene: invalid scene name");
+            return;
+        }
+        Engine.pendingScene = sceneName;
+    }
+}
