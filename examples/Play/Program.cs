@@ -253,7 +253,7 @@ public static class Program
             List<XM_AI> enemies = Enemies();
             for (int i = 0; i < enemies.Count; i++)
             {
-                state["enemy|" + (i + 1)] = Scenes.Get(enemies[i], "myCurrentState") + " health " + Scenes.Get(enemies[i].GetComponent<XM_DamageHandler>(), "currentHealth")
+                state["enemy|" + (i + 1)] = (enemies[i].isDie ? "dead, " : "") + Scenes.Get(enemies[i], "myCurrentState") + " health " + Scenes.Get(enemies[i].GetComponent<XM_DamageHandler>(), "currentHealth")
                     + " minimap " + (enemies[i].EnemyMiniMap.activeSelf ? "on" : "off");
                 state["where|enemy " + (i + 1)] = enemies[i].transform.position + " facing " + enemies[i].transform.eulerAngles.y.ToString("0");
             }
