@@ -11,7 +11,9 @@ public class XM_PlayerInventory : MonoBehaviour
 	{
 		myFPPlayerEvent = GetComponent<vp_FPPlayerEventHandler> ();
 		OnenableInventory ();
-		myFPPlayerEvent.SetWeapon.TryStart ((int)XM_Data.CurrentSelectedGun);
+		//上一关拿着手雷离开时, 手雷还没拥有, 就拿下一把拥有的枪
+		if (!myFPPlayerEvent.SetWeapon.TryStart ((int)XM_Data.CurrentSelectedGun))
+			myFPPlayerEvent.SetNextWeapon.Try ();
 	}
 
 	//当前武器记入XM_Data

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Help = "commands: select MAP LEVEL | play MAP LEVEL | wait S | tap BUTTON | slide look|smooth|sound VALUE | drag DX DY | aim N head|body | ads ready|none finished|skipped|failed | gizmos | show | quit";
+    const string Help = "commands: select MAP LEVEL [GUN] | play MAP LEVEL [GUN] | wait S | tap BUTTON | slide look|smooth|sound VALUE | drag DX DY | aim N head|body | ads ready|none finished|skipped|failed | gizmos | show | quit";
 
     public static void Main()
     {
@@ -79,9 +79,11 @@ public static class Program
             case "select":
                 XM_Data.CurrentSelectedMap = (XM_Data.MyMap)Enum.Parse(typeof(XM_Data.MyMap), words[1]);
                 XM_Data.CurrentSelectLevelCount = int.Parse(words[2]);
+                if (words.Length > 3)
+                    SelectGun(words[3]);
                 break;
             case "play":
-                Do(new[] { "select", words[1], words[2] });
+                Do(words.Take(4).Select((word, i) => i == 0 ? "select" : word).ToArray());
                 int level = XM_Data.CurrentSelectLevelCount;
                 SceneManager.LoadScene(XM_Data.CurrentSelectedMap == XM_Data.MyMap.FactoryD ? "Factory_D_Part" + Mathf.Clamp((level + 4) / 5, 1, 6) : words[1]);
                 Engine.Step();
@@ -120,6 +122,21 @@ public static class Program
             default:
                 throw new ArgumentException("unknown command; " + Help);
         }
+    }
+
+    // The home menu's weapon to carry; one not owned yet comes as the shop sells it, with 120 rounds.
+    static void SelectGun(string name)
+    {
+        XM_Data.MyGun gun = (XM_Data.MyGun)Enum.Parse(typeof(XM_Data.MyGun), name);
+        FieldInfo count = typeof(XM_Data).GetField("has" + gun + "Count"), bullets = typeof(XM_Data).GetField("has" + gun + "BulletCount");
+        if (gun == XM_Data.MyGun.BodyArmor || gun == XM_Data.MyGun.Grenade)
+            throw new ArgumentException("not a gun: " + name);
+        if ((int)count.GetValue(null) == 0)
+        {
+            count.SetValue(null, 1);
+            bullets.SetValue(null, 120);
+        }
+        XM_Data.CurrentSelectedGun = gun;
     }
 
     // A button as the scene wires it: refused while hidden or while its collider is off.
@@ -224,6 +241,9 @@ public static class Program
             state["home|soldier"] = soldier.myAnimator.LastTrigger ?? "idle";
             state["where|soldier"] = soldier.transform.position.ToString();
         }
+        foreach (XM_HelpNode node in UnityEngine.Object.FindObjectsOfType<XM_HelpNode>())
+            if (node.transform.parent == null)
+                state["node|" + node.name] = node.transform.position.ToString();
         XM_GameUI ui = XM_GameUI.Instance;
         if (ui != null)
         {
@@ -249,6 +269,7 @@ public static class Program
                 state["player|crouching"] = player.XMCrouch.Active.ToString();
                 state["player|dead"] = player.Dead.Active.ToString();
                 state["where|player"] = player.transform.position + " facing " + player.transform.eulerAngles.y.ToString("0");
+                state["grenade|model"] = player.GetComponentInChildren<XM_GrenadeSet>(true).grenade.activeInHierarchy ? "shown" : "hidden";
             }
             List<XM_AI> enemies = Enemies();
             for (int i = 0; i < enemies.Count; i++)
@@ -259,6 +280,18 @@ public static class Program
             }
             foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType<UISprite>())
                 state["sprite|" + sprite.name] = sprite.color.a.ToString("0.00");
+            List<XM_GrenadeThrow> grenades = UnityEngine.Object.FindObjectsOfType<XM_GrenadeThrow>().ToList();
+            for (int i = 0; i < grenades.Count; i++)
+            {
+                state["grenade|" + (i + 1)] = grenades[i].explosionFX.activeSelf ? "exploded" : "flying";
+                state["where|grenade " + (i + 1)] = grenades[i].transform.position.ToString();
+            }
+            foreach (vp_NGUIManager manager in UnityEngine.Object.FindObjectsOfType<vp_NGUIManager>())
+            {
+                state["ui|transforms"] = manager.Transforms.Count.ToString();
+                state["ui|controls"] = string.Join(" ", manager.Controls.Select(c => c.name));
+                state["ui|camera"] = manager.UICamera != null ? manager.UICamera.name : "none";
+            }
         }
         foreach (string key in PlayerPrefs.Keys)
             state["saved|" + key] = PlayerPrefs.Describe(key);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Monetization;
 using Xunit;
@@ -12,11 +13,20 @@ using Xunit;
 public abstract class GameTest
 {
     protected readonly StringWriter Output = new StringWriter();
+    // The statics as they start; invoking a type initializer again does not run it.
+    static readonly Dictionary<FieldInfo, object> Initial = new Dictionary<FieldInfo, object>();
+
+    static GameTest()
+    {
+        foreach (Type type in new[] { typeof(XM_Data), typeof(XM_SoundManager) })
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public))
+                Initial[field] = field.GetValue(null);
+    }
 
     protected GameTest()
     {
-        typeof(XM_Data).TypeInitializer.Invoke(null, null);
-        typeof(XM_SoundManager).TypeInitializer.Invoke(null, null);
+        foreach (KeyValuePair<FieldInfo, object> entry in Initial)
+            entry.Key.SetValue(null, entry.Value);
         Monetization.AdsReady = true;
         Monetization.TestResult = ShowResult.Finished;
         Console.SetOut(Output);
