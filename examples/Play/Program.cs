@@ -275,9 +275,12 @@ public static class Program
             for (int i = 0; i < enemies.Count; i++)
             {
                 state["enemy|" + (i + 1)] = (enemies[i].isDie ? "dead, " : "") + Scenes.Get(enemies[i], "myCurrentState") + " health " + Scenes.Get(enemies[i].GetComponent<XM_DamageHandler>(), "currentHealth")
-                    + " minimap " + (enemies[i].EnemyMiniMap.activeSelf ? "on" : "off");
+                    + " minimap " + (enemies[i].EnemyMiniMap.activeSelf ? "on" : "off") + " ammo " + Scenes.Get(enemies[i], "currentAmmoCount")
+                    + " anim " + (enemies[i].GetComponentInChildren<Animator>().LastTrigger ?? "none");
                 state["where|enemy " + (i + 1)] = enemies[i].transform.position + " facing " + enemies[i].transform.eulerAngles.y.ToString("0");
             }
+            if (XM_CoverControl.Instance != null)
+                state["enemy|cover"] = XM_CoverControl.Instance.validNodeCount + " free, taken " + string.Join(" ", XM_CoverControl.Instance.myXM_CoverNodes.Where(n => n.IsOccupied()).Select(n => n.name));
             foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType<UISprite>())
                 state["sprite|" + sprite.name] = sprite.color.a.ToString("0.00");
             List<XM_GrenadeThrow> grenades = UnityEngine.Object.FindObjectsOfType<XM_GrenadeThrow>().ToList();

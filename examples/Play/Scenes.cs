@@ -110,7 +110,8 @@ public static class Scenes
         player.tag = "Player";
         player.layer = PlayerLayer;
         CharacterController body = player.AddComponent<CharacterController>();
-        body.center = new Vector3(0, 1, 0);
+        body.center = new Vector3(0, 0.9f, 0);
+        body.height = 1.8f;
         body.radius = 0.4f;
         player.AddComponent<vp_FPPlayerEventHandler>();
         player.AddComponent<vp_FPPlayerDamageHandler>();

@@ -189,10 +189,7 @@ public class LevelScreenTests : GameTest
     [Fact]
     public void J13_SilencerTogglesOnlyWhileTheM4A1IsHeld()
     {
-        XM_Data.hasM4A1Count = 1;
-        XM_Data.hasM4A1BulletCount = 60;
-        XM_Data.CurrentSelectedGun = XM_Data.MyGun.M4A1;
-        Run("play FactoryD 1", "tap silencer");
+        Run("play FactoryD 1 M4A1", "tap silencer");
         Assert.True(XM_Data.hasSliencer_b);
 
         Run("tap next", "tap silencer");
