@@ -140,18 +140,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J28_HomeMusicPlaysAtTheSoundVolume()
-    {
-        AudioSource music = Object.FindObjectsOfType<XM_HomeMusic>()[0].myAudioSource;
-        Run("wait 1.1");
-        Assert.True(music.isPlaying);
-        Assert.Contains("HomeMusic", AudioSource.Played);
-        Assert.Equal(0.8f, XM_SoundManager.SoundVolume);
-        Assert.Equal(XM_SoundManager.SoundVolume, music.volume);
-    }
-
-    [Fact]
-    public void HomeMusicStartsOnlyAfterOneSecond()
+    public void J28_HomeMusicPlaysOneSecondAfterTheScreenOpensAtTheSoundVolume()
     {
         AudioSource music = Object.FindObjectsOfType<XM_HomeMusic>()[0].myAudioSource;
         Run("wait 0.9");
@@ -159,6 +148,9 @@ public class GrenadeHomeControlsTests : GameTest
         Assert.DoesNotContain("HomeMusic", AudioSource.Played);
         Run("wait 0.2");
         Assert.True(music.isPlaying);
+        Assert.Contains("HomeMusic", AudioSource.Played);
+        Assert.Equal(0.8f, XM_SoundManager.SoundVolume);
+        Assert.Equal(XM_SoundManager.SoundVolume, music.volume);
     }
 
     [Fact]
