@@ -165,6 +165,11 @@ public static class Program
     {
         XM_GameUI ui = XM_GameUI.Instance;
         Slider slider = name == "look" ? ui.lookSlider : name == "smooth" ? ui.smoothSlider : name == "sound" ? ui.soundSlider : throw new ArgumentException("look, smooth or sound");
+        if (!slider.gameObject.activeInHierarchy)
+        {
+            Console.WriteLine("  refused: the " + name + " slider is not shown");
+            return;
+        }
         slider.value = value;
         if (name == "look")
             ui.OnLookValueChanged();

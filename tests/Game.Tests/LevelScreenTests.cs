@@ -216,7 +216,7 @@ public class LevelScreenTests : GameTest
     [InlineData(0.999f, "0.99")]
     public void SliderValuesAreCutToTwoDecimals(float value, string cut)
     {
-        Run("play FactoryD 1", "slide look " + value);
+        Run("play FactoryD 1", "tap settings", "slide look " + value);
 
         Assert.Equal(cut, UI.lookValueText.text);
         Assert.Equal(float.Parse(cut), XM_Data.LookSensitivity);
