@@ -38,9 +38,6 @@ public class NavMeshAgent : Behaviour
     bool path;
 
     public bool isStopped { get; set; }
-    public Vector3 destination => target;
-    public bool hasPath => path;
-    public float remainingDistance => path ? Flat().magnitude : 0;
 
     public Vector3 desiredVelocity => enabled && Moving(out Vector3 to) ? to.normalized * speed : Vector3.zero;
 

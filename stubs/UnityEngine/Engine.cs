@@ -423,7 +423,6 @@ public static class Time
     public static float time => (float)Engine.now;
     public static float timeScale { get; set; } = 1;
     public static float unscaledDeltaTime { get; internal set; }
-    public static float unscaledTime => (float)Engine.unscaledNow;
     public static int frameCount { get; internal set; }
 }
 

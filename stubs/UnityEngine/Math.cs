@@ -10,12 +10,7 @@ public struct Vector2
 
     public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
-    public static Vector2 zero => new Vector2(0, 0);
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
     public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 }
 
@@ -24,16 +19,13 @@ public struct Vector3
     public float x, y, z;
 
     public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
-    public Vector3(float x, float y) : this(x, y, 0) { }
 
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 up => new Vector3(0, 1, 0);
     public static Vector3 down => new Vector3(0, -1, 0);
     public static Vector3 forward => new Vector3(0, 0, 1);
-    public static Vector3 back => new Vector3(0, 0, -1);
     public static Vector3 right => new Vector3(1, 0, 0);
-    public static Vector3 left => new Vector3(-1, 0, 0);
 
     internal float this[int i] => i == 0 ? x : i == 1 ? y : z;
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -55,20 +47,12 @@ public struct Vector3
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static float Magnitude(Vector3 v) => v.magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static Vector3 Normalize(Vector3 v) => v.magnitude > 1e-5f ? v / v.magnitude : zero;
 
     public static float Angle(Vector3 from, Vector3 to)
     {
         float d = (float)Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
         return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1, 1)) * Mathf.Rad2Deg;
-    }
-
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-    {
-        Vector3 d = target - current;
-        float m = d.magnitude;
-        return m <= maxDistanceDelta || m == 0 ? target : current + d / m * maxDistanceDelta;
     }
 
     // + 0f turns -0 into 0
@@ -144,12 +128,6 @@ public struct Quaternion
         return n == 0 ? q : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
     }
 
-    public static float Angle(Quaternion a, Quaternion b)
-    {
-        float d = Math.Min(Math.Abs(Dot(a, b)), 1);
-        return d > 1 - 1e-6f ? 0 : (float)Math.Acos(d) * 2 * Mathf.Rad2Deg;
-    }
-
     static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
     // Degrees in 0..360 for Euler's order, read off the rotation matrix m.
@@ -172,33 +150,23 @@ public static class Mathf
     public const float PI = (float)Math.PI;
     public const float Deg2Rad = PI / 180;
     public const float Rad2Deg = 180 / PI;
-    public const float Epsilon = float.Epsilon;
     public const float Infinity = float.PositiveInfinity;
 
-    public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
-    public static int Max(int a, int b) => a > b ? a : b;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0, 1);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Tan(float f) => (float)Math.Tan(f);
     public static float Asin(float f) => (float)Math.Asin(f);
-    public static float Acos(float f) => (float)Math.Acos(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     public static float Floor(float f) => (float)Math.Floor(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
 
     public static float DeltaAngle(float current, float target)
     {
@@ -214,12 +182,10 @@ public struct Color
     public Color(float r, float g, float b, float a = 1) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
 
     public static Color white => new Color(1, 1, 1);
-    public static Color black => new Color(0, 0, 0);
     public static Color red => new Color(1, 0, 0);
     public static Color green => new Color(0, 1, 0);
     public static Color blue => new Color(0, 0, 1);
     public static Color magenta => new Color(1, 0, 1);
-    public static Color clear => new Color(0, 0, 0, 0);
 }
 
 public static class Random
@@ -250,7 +216,6 @@ public struct Ray
 
     public Ray(Vector3 origin, Vector3 direction) => (this.origin, this.direction) = (origin, direction.normalized);
 
-    public Vector3 GetPoint(float distance) => origin + direction * distance;
 }
 
 public struct LayerMask
@@ -262,13 +227,4 @@ public struct LayerMask
     public static implicit operator int(LayerMask mask) => mask.m_Mask;
     public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
     public static int NameToLayer(string layerName) => layerName is null ? -1 : Array.IndexOf(Engine.layers, layerName);
-    public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Engine.layers[layer] ?? "" : "";
-
-    public static int GetMask(params string[] layerNames)
-    {
-        int mask = 0;
-        foreach (string n in layerNames)
-            mask |= NameToLayer(n) is int i && i >= 0 ? 1 << i : 0;
-        return mask;
-    }
 }

@@ -101,7 +101,6 @@ public static class Gizmos
 public static class Debug
 {
     public static void Log(object message) => Console.Out.WriteLine(message ?? "Null");
-    public static void LogWarning(object message) => Log(message);
     public static void LogError(object message) => Console.Out.WriteLine("Error: " + (message ?? "Null"));
 
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default) { }
@@ -114,14 +113,10 @@ public static class PlayerPrefs
 
     public static void SetInt(string key, int value) => values[key] = value;
     public static void SetFloat(string key, float value) => values[key] = value;
-    public static void SetString(string key, string value) => values[key] = value;
     public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
     public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-    public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     public static bool HasKey(string key) => values.ContainsKey(key);
     public static void DeleteAll() => values.Clear();
-
-    public static void Save() { }
 
     // For the host's display.
     public static IEnumerable<string> Keys => new List<string>(values.Keys);

@@ -192,12 +192,10 @@ public class MonoBehaviour : Behaviour
 
     public void StopCoroutine(string methodName) => Engine.Stop(this, c => c.method == methodName);
     public void StopCoroutine(Coroutine routine) => Engine.Stop(this, c => ReferenceEquals(c, routine));
-    public void StopAllCoroutines() => Engine.Stop(this, c => true);
     public void Invoke(string methodName, float time) => Engine.coroutines.Add(new Coroutine { owner = this, method = methodName, until = Engine.now + time, frame = Time.frameCount });
-    public static void print(object message) => Debug.Log(message);
 }
 
-public sealed class Transform : Component, IEnumerable
+public sealed class Transform : Component
 {
     // internal, so Instantiate's field copy skips them
     internal Vector3 lp;
@@ -228,8 +226,6 @@ public sealed class Transform : Component, IEnumerable
         Engine.ActiveChanged(go, was);
     }
 
-    public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
     public Transform Find(string name) => children.Find(c => c.go.m_Name == name);
     public Transform root => m_Parent is null ? this : m_Parent.root;
 
@@ -246,7 +242,6 @@ public sealed class Transform : Component, IEnumerable
     }
 
     public Vector3 localPosition { get => lp; set => lp = value; }
-    public Quaternion localRotation { get => lr; set => lr = value; }
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
     public Vector3 forward => rotation * Vector3.forward;
@@ -255,5 +250,4 @@ public sealed class Transform : Component, IEnumerable
     public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);
     public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
     public void Translate(Vector3 translation) => position += rotation * translation;
-    public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 }
