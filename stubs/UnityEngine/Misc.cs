@@ -32,7 +32,6 @@ public class Animator : Behaviour
             gameObject.SendMessage(function, null, SendMessageOptions.DontRequireReceiver);
     }
 
-    public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
     public void SetFloat(int id, float value) => floats[id] = value;
 
     public void SetFloat(int id, float value, float dampTime, float deltaTime)
@@ -41,7 +40,6 @@ public class Animator : Behaviour
         floats[id] = dampTime <= 0 ? value : cur + (value - cur) * Mathf.Min(1, deltaTime / dampTime);
     }
 
-    public float GetFloat(string name) => GetFloat(StringToHash(name));
     public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0;
 }
 
@@ -104,7 +102,6 @@ public static class Debug
     public static void LogError(object message) => Console.Out.WriteLine("Error: " + (message ?? "Null"));
 
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default) { }
-    public static void DrawLine(Vector3 start, Vector3 end, Color color = default) { }
 }
 
 public static class PlayerPrefs

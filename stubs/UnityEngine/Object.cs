@@ -191,7 +191,6 @@ public class MonoBehaviour : Behaviour
     }
 
     public void StopCoroutine(string methodName) => Engine.Stop(this, c => c.method == methodName);
-    public void StopCoroutine(Coroutine routine) => Engine.Stop(this, c => ReferenceEquals(c, routine));
     public void Invoke(string methodName, float time) => Engine.coroutines.Add(new Coroutine { owner = this, method = methodName, until = Engine.now + time, frame = Time.frameCount });
 }
 
@@ -242,12 +241,11 @@ public sealed class Transform : Component
     }
 
     public Vector3 localPosition { get => lp; set => lp = value; }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-    public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+    public Vector3 eulerAngles => rotation.eulerAngles;
+    public Vector3 localEulerAngles => lr.eulerAngles;
     public Vector3 forward => rotation * Vector3.forward;
     public Vector3 right => rotation * Vector3.right;
     public Vector3 up => rotation * Vector3.up;
     public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);
-    public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
     public void Translate(Vector3 translation) => position += rotation * translation;
 }
