@@ -11,11 +11,6 @@ public class vp_Timer : MonoBehaviour
     {
         internal Event Event;
 
-        public bool Active
-        {
-            get { return Event != null && !Event.Cancelled; }
-        }
-
         public void Cancel()
         {
             if (Event != null)
