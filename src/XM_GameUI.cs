@@ -878,8 +878,8 @@ public class XM_GameUI : MonoBehaviour
     public void OnClickContinueVideoBtn()
     {
         XM_SoundManager.Instance.Play2DSound(buttonSound, XM_SoundManager.SoundVolume);//播放音效
-        // continueGame is set before the ad plays so the countdown coroutine does not end the run
-        // while the video is on screen. The ad result handlers clear it again on failure.
+        // The countdown is stopped, so only the ad result handlers end the run or revive the player.
+        StopCoroutine("ShowContinueGameUI");
         continueGame = true;
         XM_Utility.Activate(continueUI, false);//取消激活
         // The ad result handler uses myRewardedVideoPlace to decide what reward to give, so it
@@ -1237,9 +1237,8 @@ public class XM_GameUI : MonoBehaviour
             currentSeconds = videoUIShowSeconds;//剩余时间为video时间
             XM_Utility.Activate(continueUI, true);//激活
             timeCountText_ContinueUI.text = videoUIShowSeconds.ToString();
-            // This runs videoUIShowSeconds + 1 times, one second each. The player dies only if
-            // continueGame is still false when it ends, so tapping the video button (which sets
-            // continueGame) stops this path from calling PlayerDie.
+            // This runs videoUIShowSeconds + 1 times, one second each. Tapping the video button
+            // stops this countdown; if it runs out, the player dies.
             for (int i = 0; i <= videoUIShowSeconds; i++)
             {
                 timeCountText_ContinueUI.text = currentSeconds.ToString();

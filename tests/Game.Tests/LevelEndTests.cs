@@ -265,13 +265,16 @@ public class LevelEndTests : GameTest
     [InlineData("none finished", "Video is Not Ready !")]
     public void UnwatchedReviveVideoEndsInGameOverWithItsTip(string ads, string tip)
     {
-        Run("play FactoryD 1");
+        Run("play FactoryD 1", "aim 1 head", "tap fire");
         Die();
         Run("wait 1.1", "ads " + ads, "tap continue", "wait 0.6");
 
         Assert.Equal(tip, UI.tipsText.text);
         Assert.True(UI.gameOverUI.activeSelf && PlayerEvents.Dead.Active);
+
+        Run("wait 5"); // past the end of the continue countdown
         Assert.Equal(1, PlayerPrefs.GetInt("DieCount"));
+        Assert.Equal(1150 + 150, XM_Data.MoneyCount); // the kill, then the level's total once
     }
 
     [Theory]
