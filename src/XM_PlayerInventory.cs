@@ -49,8 +49,9 @@ public class XM_PlayerInventory : MonoBehaviour
 		for (XM_Data.MyGun gun = XM_Data.MyGun.Deagle; gun <= XM_Data.MyGun.AWP; gun++) {
 			vp_FPWeapon weapon = GetWeapon (gun);
 			string key = "has" + gun + "BulletCount";
-			typeof (XM_Data).GetField (key).SetValue (null, weapon.LoadedRounds + weapon.ReserveBullets);
-			PlayerPrefs.SetInt (key, GetData (key));
+			int bullets = weapon.LoadedRounds + weapon.ReserveBullets;
+			typeof (XM_Data).GetField (key).SetValue (null, bullets);
+			PlayerPrefs.SetInt (key, bullets);
 		}
 	}
 
