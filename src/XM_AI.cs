@@ -255,6 +255,7 @@ public class XM_AI : MonoBehaviour
 		XM_Data.allAIFindPlayer = false;
 		isWalking = false;
 		isRunning = false;
+		forwardMaxSpeed = sideWaysMaxSpeed = runSpeed;
 		hasFirstBlood = false;
 		hasSetFirstBloodState = false;
 		changeToFirstBloodState = false;
@@ -273,8 +274,7 @@ public class XM_AI : MonoBehaviour
 
 
 		// Higher level numbers shorten the wait between shots: level 3 waits 1.5 s, level 12 waits
-		// 1.3 s. Above 25 the single-shot wait drops to 1 s, but the burst wait goes back up to
-		// 1.7 s.
+		// 1.3 s. Above 25 the single-shot wait drops to 1 s and the burst wait to 1.3 s.
 		if (XM_Data.CurrentSelectLevelCount <= 5) {
 			fireRate = 1.5f;
 			burstFireRate = 1.8f;
@@ -292,7 +292,7 @@ public class XM_AI : MonoBehaviour
 			burstFireRate = 1.4f;
 		} else {
 			fireRate = 1;
-			burstFireRate = 1.7f;
+			burstFireRate = 1.3f;
 		}
 
 		SetHashes ();
@@ -360,8 +360,7 @@ public class XM_AI : MonoBehaviour
 				XM_CoverControl.Instance.SetPickingTarget (true);
 				int pickTargetFailCount = 0;
 				// After more than three failed one-second retries, a random NavMesh point within
-				// 10 m is used instead. This path exits without clearing the shared picking flag
-				// and without starting the walk.
+				// 10 m is used instead; the shared picking flag is cleared and the walk starts there.
 				while (!PickTargetCoverNodePos ()) {
 					yield return new WaitForSeconds (1);
 					pickTargetFailCount++;		
@@ -369,14 +368,15 @@ public class XM_AI : MonoBehaviour
 						Vector3 targetPos;
 						if (PickRandomWalkablePos (myTransform.position, 10f, out targetPos)) {
 							myTargetPos = targetPos;
-							yield break;
+							XM_CoverControl.Instance.SetPickingTarget (false);
+							break;
 						} else {
 							pickTargetFailCount = 0;
 						}
 					}
 				}
-				// This runs only after a cover node was claimed; PickTargetCoverNodePos has
-				// already released the shared picking flag.
+				// By now a cover node was claimed or the random point taken, and the shared picking
+				// flag is released.
 				OnGuardWalkToTargetPos ();
 				break;
 			} else {
@@ -430,8 +430,8 @@ public class XM_AI : MonoBehaviour
 						newRotation = Quaternion.LookRotation (myPlayer.transform.position - myAIBodyTransform.position);
 						myAnimator.SetFloat (randomCombatRunHashes, 1, 1, Time.deltaTime);
 						// Projecting the agent velocity onto the body axes and dividing by the max
-						// speed gives blend values in about -1..1. forwardMaxSpeed stays 0 until
-						// one of the move methods sets it.
+						// speed gives blend values in about -1..1. Both max speeds start at runSpeed
+						// on enable, and the move methods set them again.
 						myAnimator.SetFloat (forwardsMoveHash, Vector3.Dot (myAIBodyTransform.forward, myAgent.desiredVelocity) / forwardMaxSpeed, animationDampTime, Time.deltaTime);
 						myAnimator.SetFloat (sidewaysMoveHash, Vector3.Dot (myAIBodyTransform.right, myAgent.desiredVelocity) / sideWaysMaxSpeed, animationDampTime, Time.deltaTime);
 						myAnimator.SetTrigger (moveShootHashes);
@@ -803,7 +803,8 @@ public class XM_AI : MonoBehaviour
 
 	/// <summary>
 	/// Once per second, this frees both the spawn node and the target node as soon as the AI is
-	/// more than 1 m from each. It stops when both node IDs are -1 or both nodes are free.
+	/// more than 1 m from each, and forgets a node once freed. It stops when both node IDs are -1
+	/// or both nodes are free.
 	/// </summary>
 	IEnumerator UnoccupiedAllCoverNode ()
 	{
@@ -815,6 +816,7 @@ public class XM_AI : MonoBehaviour
 				&& (XM_CoverControl.Instance.myXM_CoverNodes [currentCoverNodeID].GetPostion () - myTransform.position).sqrMagnitude > 1) {
 				XM_CoverControl.Instance.myXM_CoverNodes [currentCoverNodeID].SetOccupied (false);
 				XM_CoverControl.Instance.validNodeCount += 1;
+				currentCoverNodeID = -1;
 			}
 
 			if (currentTargetCoverNodeID != -1
@@ -823,6 +825,7 @@ public class XM_AI : MonoBehaviour
 
 				XM_CoverControl.Instance.myXM_CoverNodes [currentTargetCoverNodeID].SetOccupied (false);
 				XM_CoverControl.Instance.validNodeCount += 1;
+				currentTargetCoverNodeID = -1;
 			}
 
 			if (currentCoverNodeID >= 0
@@ -1012,6 +1015,8 @@ public class XM_AI : MonoBehaviour
 		isDie = true;
 		StopCoroutine ("FindPlayer");
 		StopCoroutine ("CheckAIAction");
+		StopCoroutine ("DoAIAction");
+		StopCoroutine ("GuardWalk");
 		XM_GameUI.Instance.OnEnemyDie ();
 		XM_Utility.Activate (EnemyMiniMap, false);
 		float angle = Vector3.Angle (myTransform.forward, myPlayer.transform.position - myTransform.position);

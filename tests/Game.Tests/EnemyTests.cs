@@ -138,6 +138,10 @@ public class EnemyTests : GameTest
         Assert.Equal(at, e.transform.position);
         Assert.False(e.EnemyMiniMap.activeSelf);
         Assert.Equal("2", UI.hasEnemyCountText.text);
+
+        // Its patrol wait ends after death, and it claims no cover node.
+        Run("wait 5");
+        Assert.Equal(-1, Field<int>(e, "currentTargetCoverNodeID"));
     }
 
     [Fact]
@@ -157,7 +161,7 @@ public class EnemyTests : GameTest
     [InlineData(15, 1.3f, 1.6f)]
     [InlineData(16, 1.2f, 1.5f)]
     [InlineData(25, 1.1f, 1.4f)]
-    [InlineData(26, 1f, 1.7f)]
+    [InlineData(26, 1f, 1.3f)]
     public void FireAndBurstRateFollowTheLevel(int level, float fire, float burst)
     {
         Run("play FactoryD " + level);
@@ -187,6 +191,40 @@ public class EnemyTests : GameTest
         Run("wait 1.1");
         Assert.False(Nodes[node].IsOccupied());
         Assert.Equal(9, XM_CoverControl.Instance.validNodeCount);
+        Assert.Equal(FreeNodes(), XM_CoverControl.Instance.validNodeCount);
+    }
+
+    [Fact]
+    public void WithNoCoverNodeFreeTheEnemyWalksToARandomPointAndLetsOthersPick()
+    {
+        XM_AI e = Alone(0);
+        foreach (XM_HelpNode n in Nodes)
+            n.SetOccupied(true);
+        XM_CoverControl.Instance.validNodeCount = 0;
+        XM_CoverControl.Instance.SetPickingTarget(false);
+        Run("wait 5.5");
+        Assert.True(XM_CoverControl.Instance.IsPickingTarget());
+
+        Run("wait 4");
+        Assert.False(XM_CoverControl.Instance.IsPickingTarget());
+        Assert.True((e.transform.position - new Vector3(0, 0, 12)).magnitude > 1);
+    }
+
+    [Fact]
+    public void ANodeFreedInCombatIsNotFreedAgainOnceAnotherEnemyTakesIt()
+    {
+        XM_AI e = Alone(10);
+        int node = Field<int>(e, "currentCoverNodeID");
+        Player.transform.position = new Vector3(10, 0, 2);
+        PlayerEvents.Health.Set(10000);
+        Run("wait 6");
+        Assert.Equal(XM_AI.CurrentState.CombatShoot, State(e));
+        Assert.False(Nodes[node].IsOccupied());
+
+        Nodes[node].SetOccupied(true);
+        XM_CoverControl.Instance.validNodeCount--;
+        Run("wait 3");
+        Assert.True(Nodes[node].IsOccupied());
         Assert.Equal(FreeNodes(), XM_CoverControl.Instance.validNodeCount);
     }
 
