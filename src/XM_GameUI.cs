@@ -1522,11 +1522,12 @@ public class XM_GameUI : MonoBehaviour
     private void LoadScene()
     {
         XM_Utility.Activate(Crosshair, true);
+        // Other maps and FactoryD levels above 30 load the scene they are in again.
+        loadName = SceneManager.GetActiveScene().name;
         //加载地图
         if (XM_Data.CurrentSelectedMap == XM_Data.MyMap.FactoryD)
         {
-            // A scene name is set only for FactoryD levels 1 to 30. Outside that range loadName
-            // keeps its earlier value.
+            // FactoryD levels 1 to 30 each have their part's scene.
             if (currentLevelCount >= 1 && currentLevelCount <= 5)
             {
                 loadName = "Factory_D_Part1";

@@ -186,13 +186,16 @@ public class LevelEndTests : GameTest
         Assert.Equal(1, Scores);
     }
 
-    [Fact]
-    public void J20_ReplayLoadsTheLevelAgain()
+    [Theory]
+    [InlineData("FactoryD 1", "Factory_D_Part1")]
+    [InlineData("IceWall 3", "IceWall")]
+    public void J20_ReplayLoadsTheLevelAgain(string level, string scene)
     {
-        Run("ads none finished", "play FactoryD 1");
+        Run("ads none finished", "play " + level);
         Die();
         Run("wait 1", "tap replay", "wait 0.1");
 
+        Assert.Equal(scene, Engine.SceneName);
         Assert.False(UI.gameOverUI.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt("PlayTimes"));
         Assert.Equal(3, Enemies.Count(e => !e.isDie));
