@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -24,8 +25,9 @@ public class vp_NGUIManager : vp_UIManager
 		// get a list of available UI controls
 		if ((Controls == null) || (Controls.Count == 0) || Application.isPlaying)
 		{
-			// Clearing first keeps a rebuild from registering the same control twice.
-			Controls.Clear();
+			// A new list keeps a rebuild from registering the same control twice, and is there
+			// when none was created yet.
+			Controls = new List<vp_UIControl>();
 			foreach (vp_UIControl c in vp_Utility.ChildComponentsToList<vp_UIControl>(transform))
 				RegisterControl(c);
 		}

@@ -201,6 +201,10 @@ public class GrenadeHomeControlsTests : GameTest
         Assert.Contains(control, Manager.Controls);
         Assert.Equal(11, Manager.Transforms.Count);
         Assert.Same(camera, Manager.UICamera);
+
+        Manager.Controls = null;
+        Manager.ForceUIRefresh();
+        Assert.Equal(4, Manager.Controls.Count);
     }
 
     [Fact]
