@@ -1,4 +1,4 @@
-// Issue 6: the enemies' jobs (J21-J25) and the rules they rest on.
+// The enemy soldiers: cover, sighting, shooting, hits, death and bullets, and the rules they rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
@@ -53,7 +53,7 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void J21_EnemiesTakeFreeCoverNodesAndPatrolToOthers()
+    public void EnemiesTakeFreeCoverNodesAndPatrolToOthers()
     {
         Run("play FactoryD 1");
         Player.transform.position = new Vector3(0, 0, -39);
@@ -79,7 +79,7 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void J22_ASightingAlertsTheWholeTeam()
+    public void ASightingAlertsTheWholeTeam()
     {
         Run("play FactoryD 1");
         Player.transform.position = new Vector3(0, 0, -39);
@@ -99,7 +99,7 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void J23_EnemyShootsReloadsStopsOnDeathAndResumesAfterRevive()
+    public void EnemyShootsReloadsStopsOnDeathAndResumesAfterRevive()
     {
         XM_AI e = Alone(10);
         Player.transform.position = new Vector3(10, 0, 2);
@@ -121,7 +121,7 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void J24_AHitAlertsTheTeamAndDeathStopsTheEnemy()
+    public void AHitAlertsTheTeamAndDeathStopsTheEnemy()
     {
         Run("play FactoryD 1", "aim 1 body", "tap fire");
         XM_AI e = Enemies[0];
@@ -145,7 +145,7 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void J25_AIBulletFliesAtThePlayersBodyForTwenty()
+    public void AIBulletFliesAtThePlayersBodyForTwenty()
     {
         Run("play FactoryD 1");
         Enemies[0].GetComponent<XM_AIShooter>().Fire();

@@ -1,4 +1,4 @@
-// Issue 7: grenade, home screen, editor help node and mobile controls (J26-J31) and their rules.
+// Grenade, home screen, editor help node and mobile controls, and their rules.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -40,7 +40,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J26_ThrowTakesAGrenadeSavesItAndTheGrenadeFliesTowardTheAimPoint()
+    public void ThrowTakesAGrenadeSavesItAndTheGrenadeFliesTowardTheAimPoint()
     {
         PlayQuiet();
         Run("tap grenade");
@@ -117,7 +117,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J27_HomeSoldierIdlesAndRunsToTheFactoryDTarget()
+    public void HomeSoldierIdlesAndRunsToTheFactoryDTarget()
     {
         Run("tap crouchidle");
         Assert.Equal("CrouchIdle", Soldier.myAnimator.LastTrigger);
@@ -140,7 +140,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J28_HomeMusicPlaysOneSecondAfterTheScreenOpensAtTheSoundVolume()
+    public void HomeMusicPlaysOneSecondAfterTheScreenOpensAtTheSoundVolume()
     {
         AudioSource music = Object.FindObjectsOfType<XM_HomeMusic>()[0].myAudioSource;
         Run("wait 0.9");
@@ -154,7 +154,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J29_GizmosSetsAHelpNodeNodeHightAboveTheGround()
+    public void GizmosSetsAHelpNodeNodeHightAboveTheGround()
     {
         Run("play FactoryD 1", "gizmos");
         XM_HelpNode node = GameObject.Find("HelpNode").GetComponent<XM_HelpNode>();
@@ -176,7 +176,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J30_NGUIManagerGathersTheAnchorsControlsAndCamera()
+    public void NGUIManagerGathersTheAnchorsControlsAndCamera()
     {
         Run("play FactoryD 1");
         Assert.Equal(new[] { "TouchLook", "TouchMove", "Control" }, Manager.Controls.Select(c => c.name));
@@ -208,7 +208,7 @@ public class GrenadeHomeControlsTests : GameTest
     }
 
     [Fact]
-    public void J31_WeaponButtonsFadeInWhileArmedAndOutOnDeath()
+    public void WeaponButtonsFadeInWhileArmedAndOutOnDeath()
     {
         PlayQuiet();
         Assert.Equal(new[] { 0f, 1f, 0f, 0f, 1f }, Buttons.Select(Alpha));

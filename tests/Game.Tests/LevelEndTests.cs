@@ -1,4 +1,4 @@
-// Issue 5: kill rewards, level pass, rating, pass screen, death and replay (J14-J20) and their rules.
+// Kill rewards, level pass, rating, pass screen, death and replay, and their rules.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -33,7 +33,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J14_KillPaysAHundredAndCountsDown()
+    public void KillPaysAHundredAndCountsDown()
     {
         Run("play FactoryD 1", "aim 2 body", "tap fire", "tap fire", "tap fire");
 
@@ -52,7 +52,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J15_HeadshotKillAlsoPaysFifty()
+    public void HeadshotKillAlsoPaysFifty()
     {
         Run("play FactoryD 1", "aim 1 head", "tap fire");
 
@@ -65,7 +65,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J16_LastKillPassesUnlocksAndReportsTwoSecondsLater()
+    public void LastKillPassesUnlocksAndReportsTwoSecondsLater()
     {
         Pass();
 
@@ -87,7 +87,7 @@ public class LevelEndTests : GameTest
     [Theory]
     [InlineData("star4", false)]
     [InlineData("star5", true)]
-    public void J17_RateScreenStarsSubmitThenPassScreen(string star, bool opensStore)
+    public void RateScreenStarsSubmitThenPassScreen(string star, bool opensStore)
     {
         Pass();
         Run("tap ratenow", "tap " + star);
@@ -103,7 +103,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J17_RateLaterGoesToPassScreenAndPromoOpensItsUrl()
+    public void RateLaterGoesToPassScreenAndPromoOpensItsUrl()
     {
         Pass();
         string promo = new[] { "gunstrike", "gunkiller", "skeleton3d", "mrskeleton" }
@@ -117,7 +117,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J18_PassScreenOffersDoubleRewardSharesAndLoadsNextLevel()
+    public void PassScreenOffersDoubleRewardSharesAndLoadsNextLevel()
     {
         XM_Data.PassLevelTime = 1;
         Pass();
@@ -139,7 +139,7 @@ public class LevelEndTests : GameTest
     [Theory]
     [InlineData("skipped", "Video Was Skipped !")]
     [InlineData("failed", "Video Was Failed !")]
-    public void J18_DoubleRewardSkippedOrFailedShowsItsTip(string result, string tip)
+    public void DoubleRewardSkippedOrFailedShowsItsTip(string result, string tip)
     {
         XM_Data.PassLevelTime = 1;
         Pass();
@@ -151,7 +151,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J19_DeathOffersContinueAndAFinishedVideoRevives()
+    public void DeathOffersContinueAndAFinishedVideoRevives()
     {
         Run("play FactoryD 1");
         Die();
@@ -169,7 +169,7 @@ public class LevelEndTests : GameTest
     }
 
     [Fact]
-    public void J19_CountdownEndGivesGameOverWithTotals()
+    public void CountdownEndGivesGameOverWithTotals()
     {
         Run("play FactoryD 1", "aim 1 head", "tap fire");
         Die();
@@ -189,7 +189,7 @@ public class LevelEndTests : GameTest
     [Theory]
     [InlineData("FactoryD 1", "Factory_D_Part1")]
     [InlineData("IceWall 3", "IceWall")]
-    public void J20_ReplayLoadsTheLevelAgain(string level, string scene)
+    public void ReplayLoadsTheLevelAgain(string level, string scene)
     {
         Run("ads none finished", "play " + level);
         Die();

@@ -1,4 +1,4 @@
-// Issue 4: the level screen's jobs (J1-J13) and the rules they rest on.
+// The level screen: HUD, buttons, settings, pause, exit and guide, and the rules they rest on.
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +21,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J1_PlayStartsTheLevelWithTierPlusTwoEnemiesOnCoverNodes()
+    public void PlayStartsTheLevelWithTierPlusTwoEnemiesOnCoverNodes()
     {
         Run("play FactoryD 1", "wait 1");
 
@@ -37,7 +37,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J2_HudShowsAmmoAndHealthWithinTheSlider()
+    public void HudShowsAmmoAndHealthWithinTheSlider()
     {
         Run("play FactoryD 1");
         Quiet();
@@ -54,7 +54,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J3_FireSpendsARoundAndDamagesTheEnemyAimedAt()
+    public void FireSpendsARoundAndDamagesTheEnemyAimedAt()
     {
         Run("play FactoryD 1");
         Quiet();
@@ -65,7 +65,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J4_JumpStartsTheJumpActivity()
+    public void JumpStartsTheJumpActivity()
     {
         Run("play FactoryD 1", "tap jump");
 
@@ -73,7 +73,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J5_CrouchThenStandAgain()
+    public void CrouchThenStandAgain()
     {
         Run("play FactoryD 1", "tap crouch");
         Assert.True(PlayerEvents.XMCrouch.Active);
@@ -87,7 +87,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J6_NextWieldsTheNextOwnedWeapon()
+    public void NextWieldsTheNextOwnedWeapon()
     {
         XM_Data.hasAK47Count = 1;
         XM_Data.hasAK47BulletCount = 60;
@@ -98,7 +98,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J7_GrenadeButtonWieldsTheGrenadeAndItsFireButton()
+    public void GrenadeButtonWieldsTheGrenadeAndItsFireButton()
     {
         Run("play FactoryD 1", "tap grenade");
         Assert.Equal((int)XM_Data.MyGun.Grenade, Weapon);
@@ -111,7 +111,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J8_SettingsHideTheCrosshairAndShowTheBannerUntilClosed()
+    public void SettingsHideTheCrosshairAndShowTheBannerUntilClosed()
     {
         Run("play FactoryD 1", "tap settings");
         Assert.True(UI.settingUI.activeSelf);
@@ -125,7 +125,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J9_SlidersAreShownSavedAndApplied()
+    public void SlidersAreShownSavedAndApplied()
     {
         Run("play FactoryD 1");
         Quiet();
@@ -142,7 +142,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J10_PauseSavesAmmoShowsAnAdAndOnePromo()
+    public void PauseSavesAmmoShowsAnAdAndOnePromo()
     {
         Run("play FactoryD 1");
         Quiet();
@@ -163,7 +163,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J11_ExitGoesHomeUnpausedAndEndsTheLevel()
+    public void ExitGoesHomeUnpausedAndEndsTheLevel()
     {
         Run("play FactoryD 1", "tap pause", "wait 0.5", "tap exit");
 
@@ -175,7 +175,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J12_GuideButtonShowsTheGuideForThreeSeconds()
+    public void GuideButtonShowsTheGuideForThreeSeconds()
     {
         Run("play FactoryD 1");
         Quiet();
@@ -187,7 +187,7 @@ public class LevelScreenTests : GameTest
     }
 
     [Fact]
-    public void J13_SilencerTogglesOnlyWhileTheM4A1IsHeld()
+    public void SilencerTogglesOnlyWhileTheM4A1IsHeld()
     {
         Run("play FactoryD 1 M4A1", "tap silencer");
         Assert.True(XM_Data.hasSliencer_b);
